@@ -816,12 +816,12 @@ namespace QuariRix
 				{
 					bNew = true;
 					lstSource.Items.Insert(0, pathName);
+					lstSource.SetItemChecked(0, true);
 				}
 			}
 
 			if (bNew)
 			{
-				lstSource.SetItemChecked(0, true);
 				lstSource_SelectedIndexChanged(null, null);
 			}
 		}
@@ -1059,7 +1059,7 @@ namespace QuariRix
 
 		private void cmdRemove_Click(object sender, System.EventArgs e)
 		{
-			this.treeBlacklist.Nodes.Remove (treeBlacklist.SelectedNode);
+			this.treeBlacklist.SelectedNode.Remove ();
 			treeBlacklist_AfterSelect(null, null);
 		}
 
@@ -1094,11 +1094,11 @@ namespace QuariRix
 					continue;	// ignore references
 				if (0 == node.ImageIndex)	// it's a folder
 				{
-					black.Add (path + "\\" + node.Text);
-					GetBlackFiles (node.Nodes, path + "\\" + node.Text, black);
+					black.Add (Path.Combine(path, node.Text));
+					GetBlackFiles (node.Nodes, Path.Combine(path, node.Text), black);
 				}
-				else if (!black.Contains(path + "\\" + node.Text))
-					black.Add (path + "\\" + node.Text);
+				else if (!black.Contains(Path.Combine(path, node.Text)))
+					black.Add (Path.Combine(path, node.Text));
 			}
 		}
 

@@ -98,6 +98,9 @@ namespace QuariRix
 						SaveString( clb.Name + " " + i, (string)clb.Items[i] );
 						SaveString( clb.Name + " " + i + " Checked", clb.GetItemChecked( i ).ToString() );
 					}
+
+					// Loading stops at the first missing entry: drop the one of a removed item
+					RemoveEntry( clb.Name + " " + clb.Items.Count );
 					break;
 
 				case "ComboBox":
