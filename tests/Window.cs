@@ -92,7 +92,7 @@ namespace QuariRix.Tests
 			return path;
 		}
 
-		// Sources and target as the user drops them, albums or tracks, size limit in MB
+		// Sources and target as the user drops them, albums or tracks
 
 		protected static void Setup( Form1 form, string target, bool albums, params string[] sources )
 		{
