@@ -51,6 +51,7 @@ namespace QuariRix
 			_Time = 0;
 			_SizeLimit = (long)maxMB * 1048576;
 
+			_TimeLimit = -1;
 			if ( maxMinutes > 0 )
 				_TimeLimit = maxMinutes * 60;
 
@@ -79,6 +80,7 @@ namespace QuariRix
 			_Time = 0;
 			_SizeLimit = (long)maxMB * 1048576;
 
+			_TimeLimit = -1;
 			if ( maxMinutes > 0 )
 				_TimeLimit = maxMinutes * 60;
 
@@ -87,6 +89,7 @@ namespace QuariRix
 			while ( albumInfos.Count > 0 )	
 			{
 				album = (DirectoryInfo) albumInfos[ _Random.Next( albumInfos.Count ) ];
+				albumInfos.Remove( album );
 
 				if ( !done.Contains( album.FullName ) )
 				{
@@ -99,7 +102,6 @@ namespace QuariRix
 					// Then it's songs :)
 
 					FileInfo[] songs = album.GetFiles();
-					albumInfos.Remove( album );
 
 					foreach ( FileInfo song in songs )
 					{

@@ -111,6 +111,7 @@ namespace QuariRix
 					SaveString( cb.Name, cb.Text );
 					for ( int i = 0; i < cb.Items.Count; ++i )
 						SaveString( cb.Name + " " + i, (string)cb.Items[i] );
+					RemoveEntry( cb.Name + " " + cb.Items.Count );
 					break;
 
 				case "GroupBox":
@@ -142,6 +143,7 @@ namespace QuariRix
 
 					for ( int i = 0; i < lb.Items.Count; ++i )
 						SaveString( lb.Name + " " + i, (string)lb.Items[i] );
+					RemoveEntry( lb.Name + " " + lb.Items.Count );
 					break;
 
 				case "NumericUpDown":

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -58,6 +59,22 @@ namespace QuariRix.Tests
 			form.Close();
 			using ( form = Open( false ) )
 				Assert.Equal( new object[] { a }, new ArrayList( Get<CheckedListBox>( form, "lstSource" ).Items ).ToArray() );
+
+			// A list or combo box that lost items since its last save loads without them
+			foreach ( Type type in new Type[] { typeof( ListBox ), typeof( ComboBox ) } )
+			{
+				Control list = (Control)Activator.CreateInstance( type );
+				list.Name = "Shrinking " + type.Name;
+				IList items = (IList)type.GetProperty( "Items" ).GetValue( list, null );
+				items.Add( a );
+				items.Add( b );
+				Settings.SaveControl( list );
+				items.RemoveAt( 1 );
+				Settings.SaveControl( list );
+				items.Clear();
+				Settings.LoadControl( list );
+				Assert.Equal( new object[] { a }, new ArrayList( items ).ToArray() );
+			}
 		}
 
 		[Fact]
@@ -142,6 +159,14 @@ namespace QuariRix.Tests
 				copied.Sort();
 				Assert.Equal( new string[] { "Alpha - Same/1.mp3", "Alpha - Same/2.mp3", "Delta - Child/5.mp3", "Various - Mixed/3.mp3", "Various - Mixed/4.mp3" }, copied.ToArray() );
 			}
+
+			// The same album listed twice is taken once
+			string same = Path.Combine( Root, "music/Same" );
+			Randomiser randomiser = new Randomiser( "mp3" );
+			randomiser.Progress += delegate( int percentage ) { };
+			ArrayList albums = new ArrayList( new object[] { new DirectoryInfo( same ), new DirectoryInfo( same ) } );
+			Assert.True( Task.Run( () => randomiser.RandomiseAlbums( albums, 50, -1, true ) ).Wait( 10000 ) );
+			Assert.Equal( 3, randomiser.Files.Count );
 		}
 	
 
@@ -220,6 +245,13 @@ namespace QuariRix.Tests
 				Click( form, "cmdShuffle_Click" );
 				Assert.Equal( 2, Get<TreeView>( form, "treePreview" ).Nodes.Count );
 			}
+
+			// A shuffle without a time limit after one with it takes every track
+			Randomiser randomiser = new Randomiser( "mp3" );
+			randomiser.Progress += delegate( int percentage ) { };
+			randomiser.RandomiseFiles( new ArrayList( new DirectoryInfo( Path.Combine( Root, "music" ) ).GetFiles() ), 50, 1, true );
+			randomiser.RandomiseFiles( new ArrayList( new DirectoryInfo( Path.Combine( Root, "music" ) ).GetFiles() ), 50, -1, true );
+			Assert.Equal( 5, randomiser.Files.Count );
 		}
 
 		[Fact]
