@@ -1076,9 +1076,9 @@ namespace QuariRix
 			ArrayList black = new ArrayList();
 			foreach(TreeNode node in this.treeBlacklist.Nodes)
 			{
-				if (6 == node.ImageIndex || 7 == node.ImageIndex)
+				if ((int)tIcon.Missing == node.ImageIndex || (int)tIcon.FolderMissing == node.ImageIndex)
 					continue;	// ignore references
-				if (0 == node.ImageIndex)	// it's a folder
+				if ((int)tIcon.Folder == node.ImageIndex)	// it's a folder
 					GetBlackFiles (node.Nodes, node.Text, black);
 				else
 					black.Add (node.Text);
@@ -1090,9 +1090,9 @@ namespace QuariRix
 		{
 			foreach(TreeNode node in nodes)
 			{
-				if (6 == node.ImageIndex || 7 == node.ImageIndex)
+				if ((int)tIcon.Missing == node.ImageIndex || (int)tIcon.FolderMissing == node.ImageIndex)
 					continue;	// ignore references
-				if (0 == node.ImageIndex)	// it's a folder
+				if ((int)tIcon.Folder == node.ImageIndex)	// it's a folder
 				{
 					black.Add (Path.Combine(path, node.Text));
 					GetBlackFiles (node.Nodes, Path.Combine(path, node.Text), black);
@@ -1143,7 +1143,7 @@ namespace QuariRix
 			StringBuilder	list = new StringBuilder();
 			foreach(TreeNode node in treeBlacklist.Nodes)
 			{
-				if (0==node.ImageIndex || 7==node.ImageIndex)	// folder
+				if ((int)tIcon.Folder==node.ImageIndex || (int)tIcon.FolderMissing==node.ImageIndex)	// folder
 					list.Append ("Folder: " + node.Text + "\n");
 				else
 					list.Append (node.Text + "\n");

@@ -23,7 +23,7 @@ namespace QuariRix
 		{
 			if ( !NodeExists( name, nodes ) )
 			{
-				TreeNode node = new TreeNode( name, 6, 6 );
+				TreeNode node = new TreeNode( name, (int)tIcon.Missing, (int)tIcon.Missing );
 				nodes.Add( node );
 			}
 		}
@@ -61,7 +61,7 @@ namespace QuariRix
 							FinaliseFolder( current, suggestion );
 
 						current = new TreeNode();
-						current.ImageIndex = 0;
+						current.ImageIndex = (int)tIcon.Folder;
 						current.Text = info.Name;
 						tree.Nodes.Add( current );
 							
@@ -153,13 +153,13 @@ namespace QuariRix
 
 						if ( info.Exists )
 						{
-							folder.ImageIndex = 0;
-							folder.SelectedImageIndex = 0;
+							folder.ImageIndex = (int)tIcon.Folder;
+							folder.SelectedImageIndex = (int)tIcon.Folder;
 						}
 						else
 						{
-							folder.ImageIndex = 7;
-							folder.SelectedImageIndex = 7;
+							folder.ImageIndex = (int)tIcon.FolderMissing;
+							folder.SelectedImageIndex = (int)tIcon.FolderMissing;
 						}
 						folders.Add( folder );
 
@@ -190,8 +190,8 @@ namespace QuariRix
 
 			if ( !info.Exists )
 			{
-				file.ImageIndex = 6;
-				file.SelectedImageIndex = 6;
+				file.ImageIndex = (int)tIcon.Missing;
+				file.SelectedImageIndex = (int)tIcon.Missing;
 				parent.Add( file );
 				return;
 			}
