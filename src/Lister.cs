@@ -215,29 +215,29 @@ namespace QuariRix
 	
 			// Choose an icon
 
-			tIcon j = tIcon.Other;
+			tIcon icon = tIcon.Other;
 
 			switch ( info.Extension.ToLower() )
 			{				
 				case ".mp3":
-					j = tIcon.Mp3;
+					icon = tIcon.Mp3;
 					break;
 
 				case ".wma":
-					j = tIcon.Wma;
+					icon = tIcon.Wma;
 					break;
 				
 				case ".ogg":
-					j = tIcon.Ogg;
+					icon = tIcon.Ogg;
 					break;
 
 				case ".wav":
-					j = tIcon.Wav;
+					icon = tIcon.Wav;
 					break;
 			}
 
-			file.ImageIndex = (int)j;
-			file.SelectedImageIndex = (int)j;
+			file.ImageIndex = (int)icon;
+			file.SelectedImageIndex = (int)icon;
 			parent.Add( file );
 
 			++SongCount;

@@ -46,7 +46,7 @@ namespace QuariRix
 		// Randomise file collection
 		public void RandomiseFiles( ArrayList fileInfos, int maxMB, int maxMinutes, bool scanTags )
 		{
-			FileInfo MP3 = null;
+			FileInfo song = null;
 			_Size = 0;
 			_Time = 0;
 			_SizeLimit = (long)maxMB * 1048576;
@@ -59,11 +59,11 @@ namespace QuariRix
 
 			while ( fileInfos.Count > 0 )	
 			{
-				MP3 = (FileInfo) fileInfos[ _Random.Next( fileInfos.Count ) ];
+				song = (FileInfo) fileInfos[ _Random.Next( fileInfos.Count ) ];
 
-				bool added = AddFile( MP3, scanTags );
+				bool added = AddFile( song, scanTags );
 
-				fileInfos.Remove( MP3 );
+				fileInfos.Remove( song );
 
 				if ( !added )
 					return;

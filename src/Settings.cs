@@ -74,10 +74,10 @@ namespace QuariRix
 
 		public static void SaveControl( Control ctl )
 		{
-			string temp = ctl.GetType().ToString();
-			temp = temp.Substring( temp.LastIndexOf( '.' ) + 1 );
+			string typeName = ctl.GetType().ToString();
+			typeName = typeName.Substring( typeName.LastIndexOf( '.' ) + 1 );
 
-			switch( temp )
+			switch( typeName )
 			{
 				case "CheckBox":
 	
@@ -197,10 +197,10 @@ namespace QuariRix
 			string	s = null;
 			int		i = 0;
 
-			string temp = ctl.GetType().ToString();
-			temp = temp.Substring( temp.LastIndexOf( '.' ) + 1 );
+			string typeName = ctl.GetType().ToString();
+			typeName = typeName.Substring( typeName.LastIndexOf( '.' ) + 1 );
 
-			switch( temp )
+			switch( typeName )
 			{
 				case "CheckBox":
 	
